@@ -42,15 +42,15 @@ public class Dynamite : MonoBehaviour
                     chunk = chunk.NeighborChunks[3];
                     if (chunk != null)
                     {
-                        index.x = chunk.SideLength + i;
+                        index.x += chunk.SideLength;
                     }
                 }
-                else if (index.x + i > chunk.SideLength)
+                else if (index.x + i >= chunk.SideLength)
                 {
                     chunk = chunk.NeighborChunks[2];
                     if (chunk != null)
                     {
-                        index.x = chunk.SideLength + i;
+                        index.x -= chunk.SideLength;
                     }
                 }
 
@@ -61,15 +61,15 @@ public class Dynamite : MonoBehaviour
                         chunk = chunk.NeighborChunks[1];
                         if (chunk != null)
                         {
-                            index.y = chunk.SideLength + j;
+                            index.y += chunk.SideLength;
                         }
                     }
-                    else if (index.y + j > chunk.SideLength)
+                    else if (index.y + j >= chunk.SideLength)
                     {
                         chunk = chunk.NeighborChunks[0];
                         if (chunk != null)
                         {
-                            index.y = chunk.SideLength + j;
+                            index.y -= chunk.SideLength;
                         }
                     }
 
@@ -80,15 +80,15 @@ public class Dynamite : MonoBehaviour
                             chunk = chunk.NeighborChunks[5];
                             if (chunk != null)
                             {
-                                index.z = chunk.SideLength + k;
+                                index.z += chunk.SideLength;
                             }
                         }
-                        else if (index.z + k > chunk.SideLength)
+                        else if (index.z + k >= chunk.SideLength)
                         {
                             chunk = chunk.NeighborChunks[4];
                             if (chunk != null)
                             {
-                                index.z = chunk.SideLength + k;
+                                index.z -= chunk.SideLength;
                             }
                         }
 

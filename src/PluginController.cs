@@ -1,14 +1,14 @@
 /*
  * Sets up the game's service plugins when the scene wakes and handles their notification
- * callbacks. Awake passes the coin pack IDs and key to IAPController and spawns the analytics and
- * ads prefabs only when no instance is found. It starts OneSignal and the UTNotifications manager
- * only while no UTNotificationsManager object exists. On pause it schedules reminder and day-based
+ * callbacks. Awake passes the coin pack IDs and key to IAPController and starts the store. It
+ * spawns the analytics and ads prefabs only when no instance is found. It starts OneSignal and the
+ * UTNotifications manager only while no UTNotificationsManager object exists. On pause it schedules reminder and day-based
  * reward notifications, and on resume it cancels them. When a reward notification arrives, its
  * coins are added to the total stored in ObscuredPrefs.
  */
 using UnityEngine;
 using UnityEngine.Advertisements;
-using KHD;
+using TORVONO;
 using OneSignalPush.MiniJSON;
 
 using CodeStage.AntiCheat.ObscuredTypes;
@@ -41,6 +41,7 @@ public class PluginController : MonoBehaviour
         IAPController.Instance.m_SecKey = m_SecKey;
         IAPController.Instance.kCoinIAPIDs = kCoinIAPIDs;
         IAPController.Instance.kCoinIAPStoreIDs = kCoinIAPStoreIDs;
+        IAPController.Instance.Init();
 
         // Each prefab is created only when no existing FlurryAnalyticsHelper or AdsManager is
         // found, which keeps a single instance of each.

@@ -1440,6 +1440,7 @@ public class UI_Controller : MonoBehaviour
 
     public void InitShop()
     {
+        IAPController.Instance.GetIAP(out m_CoinPrices);
         for (int i = 0; i < m_CoinPrices.Length; i++)
         {
             // Only products with a non-empty price become buyable. Buttons are named
@@ -1465,6 +1466,7 @@ public class UI_Controller : MonoBehaviour
     IEnumerator IE_BuyInApp(int id)
     {
         yield return new WaitForSeconds(0.15f);
+        IAPController.Instance.BuyConsumable(id);
     }
 
     public void EnableShopLoading(bool enable)

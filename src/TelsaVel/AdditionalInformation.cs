@@ -3,9 +3,7 @@
  */
 using System;
 using UnityEngine;
-using AudioSystem;
 using Random = UnityEngine.Random;
-using PlayWorlds;
 
 namespace TelsaVel
 {

@@ -5,9 +5,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using AudioSystem;
 using Random = UnityEngine.Random;
-using PlayWorlds;
 
 namespace TelsaVel
 {

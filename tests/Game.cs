@@ -1,0 +1,93 @@
+/*
+ * Starts the example's scene for a test, as a fresh app process in a save folder of its own, and
+ * drives it with the example's typed commands. Tests share the engine's statics, so they run one
+ * at a time.
+ */
+using System;
+using System.IO;
+using TelsaVel;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public sealed class Game : IDisposable
+{
+    public readonly string Folder = Path.Combine(Path.GetTempPath(), "telsavel-tests", Guid.NewGuid().ToString("N"));
+
+    /// <summary>
+    /// A small world (spawn distance 1) of the given terrain type: 1 is flat grass with its top at
+    /// y 13, so the player stands with the camera at y 15.
+    /// </summary>
+    public Game(int terrainType = 1)
+    {
+        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Folder);
+        Engine.TerrainType = terrainType;
+        PlayerPrefs.SetInt("WorldSize", 1);
+        Start();
+    }
+
+    public void Start(Global.LoadType loadType = Global.LoadType.None)
+    {
+        Host.Reset();
+        Global.loadType = loadType;
+        UnityEngine.Random.InitState(7);
+        Host.Load(Scene.Build);
+        Host.Run(8);
+    }
+
+    /// <summary>
+    /// Quits the app and starts it again from its saves.
+    /// </summary>
+    public void Restart()
+    {
+        Host.Quit();
+        Start();
+    }
+
+    public void Do(string script)
+    {
+        foreach (string line in script.Split('\n'))
+            Assert.True(Commands.Execute(line));
+    }
+
+    /// <summary>
+    /// Drags a finger down the screen, so the camera looks at the ground about two blocks ahead.
+    /// </summary>
+    public void LookDown()
+    {
+        Do("touch 1 began 640 360\ntouch 1 moved 640 200\ntouch 1 ended 640 200");
+    }
+
+    public void Tap()
+    {
+        Do("touch 1 began 640 360\ntouch 1 ended 640 360\nrun 0.5");
+    }
+
+    public void Click(string path)
+    {
+        Do("click " + path);
+    }
+
+    public string Voxel(float x, float y, float z)
+    {
+        return Commands.Voxel(new Vector3(x, y, z));
+    }
+
+    public GameObject Find(string path)
+    {
+        return Commands.Find(path);
+    }
+
+    public string Text(string path)
+    {
+        return Find(path).GetComponent<Text>().text;
+    }
+
+    public void Dispose()
+    {
+        Host.Reset();
+        Directory.Delete(Folder, true);
+    }
+}
