@@ -81,6 +81,8 @@ public static class Commands
                     Console.WriteLine(Voxel(new Vector3(Number(args[1]), Number(args[2]), Number(args[3]))));
                     break;
                 case "quit":
+                    // As on a phone, the app goes to the background before it is closed.
+                    Host.Pause(true);
                     Host.Quit();
                     return false;
                 default:

@@ -340,7 +340,8 @@ public static class Scene
         SetSlot(ui.inventoryBlocks[0], 156);
         SetSlot(ui.inventoryBlocks[1], 1);
         SetSlot(ui.inventoryBlocks[2], 4);
-        ui.defaultInventoryBtn = ui.inventoryBlocks[1].button;
+        // The sword, which the bonus level needs since it hides the hotbar.
+        ui.defaultInventoryBtn = ui.inventoryBlocks[0].button;
 
         BuildMenu(ui, c);
         BuildMessageBoxes(ui, c);
@@ -438,8 +439,8 @@ public static class Scene
         count.onEndEdit.AddListener(value => ui.ChangePremiumBlockCount(count));
         Btn("Btn_Plus", box, 760, 300, () => ui.ChangePremiumBlockCount(true));
         Btn("Btn_Minus", box, 520, 300, () => ui.ChangePremiumBlockCount(false));
-        Txt("Text", Btn("Btn_Buy", box, 640, 200, () => { ui.BuyPremiumBlocks(buyBox); buyBox.gameObject.SetActive(false); }).transform, 640, 200);
-        Btn("Btn_Close", box, 900, 560, () => buyBox.gameObject.SetActive(false));
+        Txt("Text", Btn("Btn_Buy", box, 640, 200, () => { ui.BuyPremiumBlocks(buyBox); ui.HideActiveIcon(buyBox.Find("Icons")); buyBox.gameObject.SetActive(false); }).transform, 640, 200);
+        Btn("Btn_Close", box, 900, 560, () => { ui.HideActiveIcon(buyBox.Find("Icons")); buyBox.gameObject.SetActive(false); });
 
         ui.msgBox_BuySkins = Panel("MsgBox_BuySkins", c);
         box = ui.msgBox_BuySkins.transform;
@@ -448,12 +449,14 @@ public static class Scene
             skins[i] = i + 1;
         Icons(box, skins, true);
         Btn("Btn_Selected", box, 640, 200);
-        Btn("Btn_Select", box, 640, 200, () => { ui.SelectCharacter(); ui.msgBox_BuySkins.SetActive(false); });
+        // Closing the box hides its icon, so the next skin shown is the only one.
+        UnityAction closeSkins = () => { ui.HideActiveIcon(ui.msgBox_BuySkins.transform.Find("Icons")); ui.msgBox_BuySkins.SetActive(false); };
+        Btn("Btn_Select", box, 640, 200, () => { ui.SelectCharacter(); closeSkins(); });
         Text price = Txt("Text", Btn("Btn_Buy", box, 640, 200).transform, 640, 200);
-        box.Find("Btn_Buy").GetComponent<Button>().onClick.AddListener(() => ui.BuySkin(price));
+        box.Find("Btn_Buy").GetComponent<Button>().onClick.AddListener(() => { ui.BuySkin(price); closeSkins(); });
         Btn("Btn_Next", box, 900, 360, ui.NextCharacter);
         Btn("Btn_Previous", box, 380, 360, ui.PreviousCharacter);
-        Btn("Btn_Close", box, 900, 560, () => ui.msgBox_BuySkins.SetActive(false));
+        Btn("Btn_Close", box, 900, 560, closeSkins);
 
         ui.msgBox_FreeCoins = Panel("MsgBox_FreeCoins", c);
         box = ui.msgBox_FreeCoins.transform;

@@ -77,6 +77,7 @@ public class AdsManager : MonoBehaviour
 
     void AdColony_Ads_OnRewardGranted(string zoneId, bool success, string name, int amount)
     {
+        Global.uiController.msgBox_VideoLoading.SetActive(false);
         if (success)
         {
             Debug.Log("V4VC SUCCESS: name = " + name + ", amount = " + amount);

@@ -5,7 +5,7 @@
  * flag. StartSpawning then launches the first wave coroutine. Each enemy death must call
  * EnemyDied, which counts down the live enemies. When a wave is cleared it either starts a larger
  * wave with shorter spawn gaps or, after the last wave, runs the completion countdown and reports
- * the reward.
+ * the reward. ResetGeneration also clears the wave state, so the next play starts at wave one.
  */
 using UnityEngine;
 using System.Collections;
@@ -93,6 +93,9 @@ public class BonusLevel_Controller : MonoBehaviour
     public void ResetGeneration()
     {
         bInfoIsGenerated = false;
+        waveNum = 0;
+        m_CollectedCoinCount = 0;
+        spawnTimeScale = 1.1f;
         // Stops any pending spawn loop or completion countdown started by this component.
         StopAllCoroutines();
     }

@@ -1,10 +1,10 @@
 /*
  * Sets up the game's service plugins when the scene wakes and handles their notification
- * callbacks. Awake passes the coin pack IDs and key to IAPController and starts the store. It
- * spawns the analytics and ads prefabs only when no instance is found. It starts OneSignal and the
- * UTNotifications manager only while no UTNotificationsManager object exists. On pause it schedules reminder and day-based
+ * callbacks. Awake passes the coin pack IDs and key to IAPController and spawns the analytics and
+ * ads prefabs only when no instance is found. It starts OneSignal and the UTNotifications manager
+ * only while no UTNotificationsManager object exists. On pause it schedules reminder and day-based
  * reward notifications, and on resume it cancels them. When a reward notification arrives, its
- * coins are added to the total stored in ObscuredPrefs.
+ * coins are added to the total stored in ObscuredPrefs. Awake also starts the store.
  */
 using UnityEngine;
 using UnityEngine.Advertisements;

@@ -51,7 +51,7 @@ public class SimpleMouseRotator : MonoBehaviour
 
     Vector2 touchPos;
     /// <summary>
-    /// The pose captured in Start. Orbit mode restores it every frame before applying the totals,
+    /// The pose captured in Awake. Orbit mode restores it every frame before applying the totals,
     /// so turns don't compound.
     /// </summary>
     Vector3 startLocalPosition;
@@ -59,7 +59,7 @@ public class SimpleMouseRotator : MonoBehaviour
 
 
 	// Use this for initialization
-	void Start()
+	void Awake()
 	{
         // Copying the inspector values lets SetSensitivityX and SetSensitivityY change them at run
         // time.

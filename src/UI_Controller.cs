@@ -150,6 +150,9 @@ public class UI_Controller : MonoBehaviour
     {
         Screen.sleepTimeout = SleepTimeout.NeverSleep;
         Global.uiController = this;
+        // Tampering found in the protected prefs is sent to the same handler as the memory
+        // detector, from the first read of the saves on.
+        ObscuredPrefs.onAlterationDetected = OnCheaterDetected;
 
         // The coins are loaded before AddCoins(0, false), which only refreshes the coin text from
         // the loaded value.
@@ -216,9 +219,6 @@ public class UI_Controller : MonoBehaviour
 
         //Cheat detector
         ObscuredCheatingDetector.StartDetection(OnCheaterDetected);
-        // Tampering found in the protected prefs is sent to the same handler as the memory
-        // detector.
-        ObscuredPrefs.onAlterationDetected = OnCheaterDetected;
 
         //Rate us
         Invoke("RateUs", Random.Range(8, 15));
@@ -273,6 +273,7 @@ public class UI_Controller : MonoBehaviour
         }
 
         sliderSensitivity.value = PlayerPrefs.GetFloat("Sensitivity", (sliderSensitivity.minValue + sliderSensitivity.maxValue) / 2);
+        Global.playerController.MultiplySensitivity(sliderSensitivity.value);
 
         if (!PlayerPrefs.HasKey("WorldSize"))
         {
@@ -1161,6 +1162,7 @@ public class UI_Controller : MonoBehaviour
             TelsaVel.Engine.TerrainType = dropDown_TerrainType.value;
             PlayerPrefs.SetString("WorldName", inputField_TerrainName.text);
             Global.loadType = Global.LoadType.New;
+            SaveCoins();
             SceneManager.LoadScene(0);
         }
     }
@@ -1277,6 +1279,7 @@ public class UI_Controller : MonoBehaviour
         // The middle label holds the selected world's name, which becomes the world to load.
         PlayerPrefs.SetString("WorldName", text_WorldNames[1].text);
         Global.loadType = Global.LoadType.Existed;
+        SaveCoins();
         SceneManager.LoadScene(0);
     }
 

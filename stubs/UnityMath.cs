@@ -321,7 +321,8 @@ namespace UnityEngine
     {
         [SerializeField] Keyframe[] m_Keys;
 
-        public AnimationCurve(params Keyframe[] keys) { m_Keys = keys ?? new Keyframe[0]; }
+        public AnimationCurve() : this(new Keyframe[0]) { }
+        public AnimationCurve(params Keyframe[] keys) { m_Keys = keys; }
 
         public Keyframe this[int i] { get { return m_Keys[i]; } }
         public int length { get { return m_Keys.Length; } }

@@ -32,10 +32,22 @@ namespace UnityEngine
         internal virtual bool Raycast(Vector3 o, Vector3 d, float max, ref RaycastHit hit)
         {
             Bounds b = bounds;
-            if (b.Contains(o))
+            float near;
+            int axis;
+            if (b.Contains(o) || !RayBox(b, o, d, max, out near, out axis) || axis < 0 || near >= hit.distance)
                 return false;
-            float near = 0f, far = max;
-            int axis = -1;
+            Vector3 n = Vector3.zero;
+            n[axis] = d[axis] > 0f ? -1f : 1f;
+            hit = new RaycastHit { collider = this, point = o + d * near, normal = n, distance = near };
+            return true;
+        }
+
+        // slab test: where the ray enters the box within max, and across which axis (-1: it starts inside)
+        internal static bool RayBox(Bounds b, Vector3 o, Vector3 d, float max, out float near, out int axis)
+        {
+            float far = max;
+            near = 0f;
+            axis = -1;
             for (int i = 0; i < 3; i++)
             {
                 if (Math.Abs(d[i]) < 1e-9f)
@@ -56,11 +68,6 @@ namespace UnityEngine
                 if (near > far)
                     return false;
             }
-            if (axis < 0 || near >= hit.distance)
-                return false;
-            Vector3 n = Vector3.zero;
-            n[axis] = d[axis] > 0f ? -1f : 1f;
-            hit = new RaycastHit { collider = this, point = o + d * near, normal = n, distance = near };
             return true;
         }
     }
@@ -206,14 +213,10 @@ namespace UnityEngine
             Build();
             Bounds b = m_Bounds;
             b.extents += new Vector3(1e-3f, 1e-3f, 1e-3f);
-            var probe = new RaycastHit { distance = float.PositiveInfinity };
             float near = 0f;
-            if (!b.Contains(o))
-            {
-                if (!RaycastBox(b, o, d, max, ref probe))
-                    return false;
-                near = probe.distance;
-            }
+            int axis;
+            if (!b.Contains(o) && !RayBox(b, o, d, max, out near, out axis))
+                return false;
             float far = Math.Min(max, near + b.size.magnitude);
             Vector3 a = o + d * near, e = o + d * far;
             bool got = false;
@@ -242,27 +245,6 @@ namespace UnityEngine
                 got = true;
             }
             return got;
-        }
-
-        static bool RaycastBox(Bounds b, Vector3 o, Vector3 d, float max, ref RaycastHit hit)
-        {
-            float near = 0f, far = max;
-            for (int i = 0; i < 3; i++)
-            {
-                if (Math.Abs(d[i]) < 1e-9f)
-                {
-                    if (o[i] < b.min[i] || o[i] > b.max[i])
-                        return false;
-                    continue;
-                }
-                float t1 = (b.min[i] - o[i]) / d[i], t2 = (b.max[i] - o[i]) / d[i];
-                near = Math.Max(near, Math.Min(t1, t2));
-                far = Math.Min(far, Math.Max(t1, t2));
-            }
-            if (near > far)
-                return false;
-            hit.distance = near;
-            return true;
         }
     }
 

@@ -5,6 +5,7 @@
  */
 using System;
 using System.IO;
+using CodeStage.AntiCheat.ObscuredTypes;
 using TelsaVel;
 using UnityEngine;
 using UnityEngine.UI;
@@ -18,31 +19,35 @@ public sealed class Game : IDisposable
 
     /// <summary>
     /// A small world (spawn distance 1) of the given terrain type: 1 is flat grass with its top at
-    /// y 13, so the player stands with the camera at y 15.
+    /// y 13, so the player stands with the camera at y 15. Coins are the player's saved coins.
     /// </summary>
-    public Game(int terrainType = 1)
+    public Game(int terrainType = 1, int coins = 0)
     {
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Folder);
         Engine.TerrainType = terrainType;
         PlayerPrefs.SetInt("WorldSize", 1);
+        ObscuredPrefs.SetInt("Coins", coins);
         Start();
     }
 
-    public void Start(Global.LoadType loadType = Global.LoadType.None)
+    /// <summary>
+    /// Starts the app and runs until the loading screen has gone.
+    /// </summary>
+    public void Start(Global.LoadType loadType = Global.LoadType.None, float seconds = 8)
     {
         Host.Reset();
         Global.loadType = loadType;
         UnityEngine.Random.InitState(7);
         Host.Load(Scene.Build);
-        Host.Run(8);
+        Host.Run(seconds);
     }
 
     /// <summary>
-    /// Quits the app and starts it again from its saves.
+    /// Closes the app and starts it again from its saves.
     /// </summary>
     public void Restart()
     {
-        Host.Quit();
+        Commands.Execute("quit");
         Start();
     }
 

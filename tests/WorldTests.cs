@@ -1,0 +1,142 @@
+using System.IO;
+using TelsaVel;
+using UnityEngine;
+using Xunit;
+
+public class WorldTests
+{
+    static Chunk ChunkAt(float x, float y, float z)
+    {
+        GameObject chunk = Engine.PositionToChunk(new Vector3(x, y, z));
+        return chunk != null ? chunk.GetComponent<Chunk>() : null;
+    }
+
+    [Fact]
+    public void StartShowsLoadingThenGeneratesChunksWithMeshesAndColliders()
+    {
+        using (Game game = new Game(terrainType: 0))
+        {
+            game.Start(Global.LoadType.None, 1);
+            Assert.True(game.Find("Canvas/LoadingScreen").activeSelf);
+
+            game.Do("run 7");
+
+            Assert.False(game.Find("Canvas/LoadingScreen").activeSelf);
+            Assert.True(Engine.Initialized && ChunkManager.Initialized);
+            Assert.Equal("140 0", game.Voxel(20, 0, -10));
+            Chunk chunk = ChunkAt(8, 8, 8);
+            Assert.NotEmpty(chunk.GetComponent<MeshFilter>().mesh.vertices);
+            Assert.NotEmpty(chunk.GetComponent<MeshCollider>().sharedMesh.triangles);
+            Assert.True(Global.playerController.transform.position.y < 30);
+        }
+    }
+
+    [Fact]
+    public void ChunksFollowThePlayer()
+    {
+        using (Game game = new Game())
+        {
+            Assert.NotNull(ChunkAt(8, 8, -8));
+            Assert.Null(ChunkAt(8, 8, 40));
+
+            game.Do("key W down\nrun 7\nkey W up");
+
+            Assert.True(Global.playerController.transform.position.z > 24);
+            Assert.NotNull(ChunkAt(8, 8, 40));
+            Assert.Null(ChunkAt(8, 8, -8));
+        }
+    }
+
+    [Fact]
+    public void RestartBringsBackTheWorldPlayerAndHotbar()
+    {
+        using (Game game = new Game())
+        {
+            game.Do("key D down\nrun 1\nkey D up");
+            Vector3 position = Global.playerController.transform.position;
+            game.Click("Canvas/InventoryButtons/Slot_2");
+            game.LookDown();
+            game.Tap();
+            game.Click("Canvas/MainPanel/Btn_Menu");
+            game.Click("Canvas/MenuPanel/Scroll_Blocks/ScrollableList/Btn_Block_95");
+
+            game.Restart();
+
+            Assert.Equal("1 1", game.Voxel(Mathf.Round(position.x), 14, 10));
+            Assert.Equal(position.x, Global.playerController.transform.position.x, 1);
+            Assert.Equal(95, Global.uiController.inventoryBlocks[3].blockIndex);
+        }
+    }
+
+    [Fact]
+    public void PausingSavesTheWorldFiles()
+    {
+        using (Game game = new Game())
+        {
+            game.Do("pause");
+
+            foreach (string file in new[] { "World.pix", "PlayerData.pix", "CharacterData.pix", "Inventory.pix", "Chunk_0_0_0.pix" })
+                Assert.True(File.Exists(Engine.WorldPath + file), file);
+        }
+    }
+
+    [Fact]
+    public void NewWorldIsCreatedListedLoadedAndDeleted()
+    {
+        using (Game game = new Game())
+        {
+            game.Click("Canvas/MainPanel/Btn_Menu");
+            game.Click("Canvas/MenuPanel/Panel_Buttons/Btn_NewWorld");
+            game.Click("Canvas/NewTerrainPanel/Btn_Create");
+            Assert.True(game.Find("Canvas/NewTerrainPanel/Hint_Name").activeSelf);
+            game.Do("set Canvas/NewTerrainPanel/InputField_Name Second\nset Canvas/NewTerrainPanel/Dropdown_Type 0");
+            game.Click("Canvas/NewTerrainPanel/Btn_Create");
+            game.Do("run 8");
+            Assert.Equal("Second", Engine.WorldName);
+            Assert.Equal(0, Engine.TerrainType);
+
+            game.Click("Canvas/MainPanel/Btn_Menu");
+            game.Click("Canvas/MenuPanel/Panel_Buttons/Btn_SelectWorld");
+            Assert.Equal("Second", game.Text("Canvas/SelectTerrainPanel/Text_World_1"));
+            game.Click("Canvas/SelectTerrainPanel/Btn_Delete");
+            Assert.True(game.Find("Canvas/SelectTerrainPanel/Hint_Delete").activeSelf);
+            // The list keeps the folders' order on disk.
+            game.Click(game.Text("Canvas/SelectTerrainPanel/Text_World_2") == "World" ? "Canvas/SelectTerrainPanel/Btn_Next" : "Canvas/SelectTerrainPanel/Btn_Previous");
+            Assert.Equal("World", game.Text("Canvas/SelectTerrainPanel/Text_World_1"));
+            game.Click("Canvas/SelectTerrainPanel/Btn_Load");
+            game.Do("run 8");
+            Assert.Equal("World", Engine.WorldName);
+            Assert.Equal(1, Engine.TerrainType);
+
+            game.Click("Canvas/MainPanel/Btn_Menu");
+            game.Click("Canvas/MenuPanel/Panel_Buttons/Btn_SelectWorld");
+            game.Click(game.Text("Canvas/SelectTerrainPanel/Text_World_2") == "Second" ? "Canvas/SelectTerrainPanel/Btn_Next" : "Canvas/SelectTerrainPanel/Btn_Previous");
+            game.Click("Canvas/SelectTerrainPanel/Btn_Delete");
+            Assert.False(Directory.Exists(Engine.DataPath + "/Second"));
+            Assert.Equal("World", game.Text("Canvas/SelectTerrainPanel/Text_World_1"));
+        }
+    }
+}
+
+public class WaterTests
+{
+    [Fact]
+    public void InDeepWaterThePlayerSwimsWithTheUnderwaterEffect()
+    {
+        using (Game game = new Game(terrainType: 0))
+        {
+            Vector3 water = Vector3.zero;
+            for (int x = -16; x < 32; x++)
+                for (int z = -16; z < 32; z++)
+                    if (game.Voxel(x, 11, z) == "201 0")
+                        water = new Vector3(x, 12, z);
+            Assert.NotEqual(Vector3.zero, water);
+
+            Global.playerController.transform.position = water;
+            game.Do("run 0.5");
+
+            Assert.True(game.Find("Canvas/WaterEffect").activeSelf);
+            Assert.True(Global.playerController.transform.position.y > 10);
+        }
+    }
+}
