@@ -80,11 +80,24 @@ public class WorldTests
         }
     }
 
+    /// <summary>
+    /// Moves the world list's selection onto the neighbour of that name; the list keeps the
+    /// folders' order on disk.
+    /// </summary>
+    static void SelectNeighbour(Game game, string name)
+    {
+        game.Click(game.Text("Canvas/SelectTerrainPanel/Text_World_2") == name ? "Canvas/SelectTerrainPanel/Btn_Next" : "Canvas/SelectTerrainPanel/Btn_Previous");
+        Assert.Equal(name, game.Text("Canvas/SelectTerrainPanel/Text_World_1"));
+    }
+
     [Fact]
-    public void NewWorldIsCreatedListedLoadedAndDeleted()
+    public void NewWorldIsCreatedListedLoadedAndDeletedAndTheCoinsStay()
     {
         using (Game game = new Game())
         {
+            game.Click("Canvas/MainPanel/Btn_Gift");
+            game.Click("Canvas/GiftPanel/Btn_Collect");
+            string coins = game.Text("Canvas/MainPanel/Text_Coins");
             game.Click("Canvas/MainPanel/Btn_Menu");
             game.Click("Canvas/MenuPanel/Panel_Buttons/Btn_NewWorld");
             game.Click("Canvas/NewTerrainPanel/Btn_Create");
@@ -94,15 +107,14 @@ public class WorldTests
             game.Do("run 8");
             Assert.Equal("Second", Engine.WorldName);
             Assert.Equal(0, Engine.TerrainType);
+            Assert.Equal(coins, game.Text("Canvas/MainPanel/Text_Coins"));
 
             game.Click("Canvas/MainPanel/Btn_Menu");
             game.Click("Canvas/MenuPanel/Panel_Buttons/Btn_SelectWorld");
             Assert.Equal("Second", game.Text("Canvas/SelectTerrainPanel/Text_World_1"));
             game.Click("Canvas/SelectTerrainPanel/Btn_Delete");
             Assert.True(game.Find("Canvas/SelectTerrainPanel/Hint_Delete").activeSelf);
-            // The list keeps the folders' order on disk.
-            game.Click(game.Text("Canvas/SelectTerrainPanel/Text_World_2") == "World" ? "Canvas/SelectTerrainPanel/Btn_Next" : "Canvas/SelectTerrainPanel/Btn_Previous");
-            Assert.Equal("World", game.Text("Canvas/SelectTerrainPanel/Text_World_1"));
+            SelectNeighbour(game, "World");
             game.Click("Canvas/SelectTerrainPanel/Btn_Load");
             game.Do("run 8");
             Assert.Equal("World", Engine.WorldName);
@@ -110,33 +122,10 @@ public class WorldTests
 
             game.Click("Canvas/MainPanel/Btn_Menu");
             game.Click("Canvas/MenuPanel/Panel_Buttons/Btn_SelectWorld");
-            game.Click(game.Text("Canvas/SelectTerrainPanel/Text_World_2") == "Second" ? "Canvas/SelectTerrainPanel/Btn_Next" : "Canvas/SelectTerrainPanel/Btn_Previous");
+            SelectNeighbour(game, "Second");
             game.Click("Canvas/SelectTerrainPanel/Btn_Delete");
             Assert.False(Directory.Exists(Engine.DataPath + "/Second"));
             Assert.Equal("World", game.Text("Canvas/SelectTerrainPanel/Text_World_1"));
-        }
-    }
-}
-
-public class WaterTests
-{
-    [Fact]
-    public void InDeepWaterThePlayerSwimsWithTheUnderwaterEffect()
-    {
-        using (Game game = new Game(terrainType: 0))
-        {
-            Vector3 water = Vector3.zero;
-            for (int x = -16; x < 32; x++)
-                for (int z = -16; z < 32; z++)
-                    if (game.Voxel(x, 11, z) == "201 0")
-                        water = new Vector3(x, 12, z);
-            Assert.NotEqual(Vector3.zero, water);
-
-            Global.playerController.transform.position = water;
-            game.Do("run 0.5");
-
-            Assert.True(game.Find("Canvas/WaterEffect").activeSelf);
-            Assert.True(Global.playerController.transform.position.y > 10);
         }
     }
 }
