@@ -423,7 +423,7 @@ public static class Scene
         ui.msgBox_BuyOrAdd = Panel("MsgBox_BuyOrAdd", c);
         Transform box = ui.msgBox_BuyOrAdd.transform;
         Icons(box, PremiumBlocks, false);
-        Txt("Text_Count", box, 640, 300);
+        Txt("Text_Count", box, 640, 300, "0");
         Btn("Btn_Add", box, 520, 200, ui.AddBlockToInventory);
         Btn("Btn_Buy", box, 760, 200, ui.BuyMoreBlocks);
         Btn("Btn_Next", box, 900, 360, ui.NextPremiumBlock);

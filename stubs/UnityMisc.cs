@@ -100,12 +100,6 @@ namespace UnityEngine
         public static string GetString(string key, string defaultValue) { return Get(key, defaultValue); }
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
 
-        public static void DeleteKey(string key)
-        {
-            if (Values.Remove(key))
-                Save();
-        }
-
         public static void Save()
         {
             var b = new StringBuilder();
@@ -126,15 +120,9 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width { get; private set; } = 1280;
-        public static int height { get; private set; } = 720;
+        public static int width { get; } = 1280;
+        public static int height { get; } = 720;
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-
-        public static void SetResolution(int w, int h, bool fullscreen)
-        {
-            width = w;
-            height = h;
-        }
     }
 
     public static class Cursor
@@ -196,7 +184,6 @@ namespace UnityEngine
         static List<Touch> s_Touches = new List<Touch>();
         static HashSet<KeyCode> s_Keys = new HashSet<KeyCode>(), s_KeysDown = new HashSet<KeyCode>(), s_KeysUp = new HashSet<KeyCode>();
         static bool[] s_Buttons = new bool[3], s_ButtonsDown = new bool[3], s_ButtonsUp = new bool[3];
-        static Dictionary<string, float> s_Axes = new Dictionary<string, float>();
 
         public static Touch[] touches { get { return s_Touches.ToArray(); } }
         public static int touchCount { get { return s_Touches.Count; } }
@@ -209,7 +196,8 @@ namespace UnityEngine
         public static bool GetMouseButton(int button) { return s_Buttons[button]; }
         public static bool GetMouseButtonDown(int button) { return s_ButtonsDown[button]; }
         public static bool GetMouseButtonUp(int button) { return s_ButtonsUp[button]; }
-        public static float GetAxis(string axisName) { return s_Axes.TryGetValue(axisName, out float v) ? v : 0f; }
+        // a phone has no mouse axes
+        public static float GetAxis(string axisName) { return 0f; }
 
         public static void SetTouch(int fingerId, TouchPhase phase, Vector2 position)
         {
@@ -241,7 +229,6 @@ namespace UnityEngine
         }
 
         public static void SetMousePosition(Vector3 pos) { mousePosition = pos; }
-        public static void SetAxis(string name, float value) { s_Axes[name] = value; }
 
         internal static void EndFrame()
         {
@@ -256,7 +243,6 @@ namespace UnityEngine
             s_KeysUp.Clear();
             Array.Clear(s_ButtonsDown);
             Array.Clear(s_ButtonsUp);
-            s_Axes.Clear();
         }
 
         internal static void Clear()

@@ -10,12 +10,10 @@ namespace UnityEngine
         Vector3[] m_Vertices = new Vector3[0];
         Vector2[] m_UV = new Vector2[0];
         List<int[]> m_Submeshes = new List<int[]> { new int[0] };
-        Bounds m_Bounds;
         internal int m_Version;
 
         public Vector3[] vertices { get { return (Vector3[])m_Vertices.Clone(); } set { m_Vertices = (Vector3[])value.Clone(); m_Version++; } }
         public Vector2[] uv { get { return (Vector2[])m_UV.Clone(); } set { m_UV = (Vector2[])value.Clone(); } }
-        public Bounds bounds { get { return m_Bounds; } }
 
         public int[] triangles
         {
@@ -46,29 +44,7 @@ namespace UnityEngine
         }
 
         public void SetTriangles(List<int> triangles, int submesh) { SetTriangles(triangles.ToArray(), submesh); }
-        public int[] GetTriangles(int submesh) { return (int[])m_Submeshes[submesh].Clone(); }
-        public void SetVertices(List<Vector3> inVertices) { vertices = inVertices.ToArray(); }
-        public void SetUVs(int channel, List<Vector2> uvs) { m_UV = uvs.ToArray(); }
         public void RecalculateNormals() { }
-
-        public void RecalculateBounds()
-        {
-            Vector3 min = m_Vertices.Length > 0 ? m_Vertices[0] : Vector3.zero, max = min;
-            foreach (Vector3 v in m_Vertices)
-            {
-                min = Vector3.Min(min, v);
-                max = Vector3.Max(max, v);
-            }
-            m_Bounds = new Bounds((min + max) * 0.5f, max - min);
-        }
-
-        public void Clear()
-        {
-            m_Vertices = new Vector3[0];
-            m_UV = new Vector2[0];
-            m_Submeshes = new List<int[]> { new int[0] };
-            m_Version++;
-        }
     }
 
     public class MeshFilter : Component

@@ -16,6 +16,8 @@ using Xunit;
 public sealed class Game : IDisposable
 {
     public readonly string Folder = Path.Combine(Path.GetTempPath(), "telsavel-tests", Guid.NewGuid().ToString("N"));
+    readonly TextWriter m_Console = Console.Out;
+    readonly StringWriter m_Log = new StringWriter();
 
     /// <summary>
     /// A small world (spawn distance 1) of the given terrain type: 1 is flat grass with its top at
@@ -23,6 +25,7 @@ public sealed class Game : IDisposable
     /// </summary>
     public Game(int terrainType = 1, int coins = 0)
     {
+        Console.SetOut(m_Log);
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Folder);
         Engine.TerrainType = terrainType;
         PlayerPrefs.SetInt("WorldSize", 1);
@@ -90,9 +93,14 @@ public sealed class Game : IDisposable
         return Find(path).GetComponent<Text>().text;
     }
 
+    /// <summary>
+    /// Ends the app; an exception that the player loop caught and logged fails the test.
+    /// </summary>
     public void Dispose()
     {
         Host.Reset();
+        Console.SetOut(m_Console);
         Directory.Delete(Folder, true);
+        Assert.DoesNotContain("Error:", m_Log.ToString());
     }
 }

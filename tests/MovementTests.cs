@@ -109,6 +109,32 @@ public class MovementTests
     }
 
     [Fact]
+    public void WhereTheEditorTestIsSetAMouseDragTurnsTheBody()
+    {
+        using (Game game = new Game())
+        {
+            float sensitivity = game.Find("Canvas/OptionsPanel/Slider_Sensitivity").GetComponent<UnityEngine.UI.Slider>().value;
+            Global.bEditorTest = true;
+            try
+            {
+                Input.SetMousePosition(new Vector3(640, 360));
+                Input.SetMouseButton(0, true);
+                Host.Frame();
+                Input.SetMousePosition(new Vector3(768, 360));
+                Host.Frame();
+                Input.SetMouseButton(0, false);
+                Host.Frame();
+            }
+            finally
+            {
+                Global.bEditorTest = false;
+            }
+
+            Assert.Equal(15 * sensitivity, Player.eulerAngles.y, 0.01f);
+        }
+    }
+
+    [Fact]
     public void SavedSensitivityTurnsFasterAlsoAfterARestart()
     {
         using (Game game = new Game())
