@@ -5,17 +5,6 @@ using Xunit;
 public class BlockTests
 {
     /// <summary>
-    /// Puts a block of the block menu on the first free hotbar slot (slot 4) and holds it.
-    /// </summary>
-    static void Hold(Game game, int id)
-    {
-        game.Click("Canvas/MainPanel/Btn_Menu");
-        game.Click("Canvas/MenuPanel/Scroll_Blocks/ScrollableList/Btn_Block_" + id);
-        game.Click("Canvas/MenuPanel/Panel_Buttons/Btn_Close");
-        game.Click("Canvas/InventoryButtons/Slot_4");
-    }
-
-    /// <summary>
     /// Buys premium blocks and holds them from the first free hotbar slot (slot 4).
     /// </summary>
     static void Buy(Game game, int id, int count)
@@ -127,7 +116,7 @@ public class BlockTests
     {
         using (Game game = new Game())
         {
-            Hold(game, 95);
+            game.Hold(95);
             game.LookDown();
             game.Tap();
 
@@ -152,7 +141,7 @@ public class BlockTests
     {
         using (Game game = new Game())
         {
-            Hold(game, 100);
+            game.Hold(100);
             game.LookDown();
             game.Tap();
             Assert.Equal("0 0", game.Voxel(8, 14, 10));
@@ -231,10 +220,7 @@ public class BlockRuleTests
 
             At(8, 14, 10, Direction.up).SetVoxel(31, 0, true);
             game.Do("run 0.2");
-            game.Click("Canvas/MainPanel/Btn_Menu");
-            game.Click("Canvas/MenuPanel/Scroll_Blocks/ScrollableList/Btn_Block_30");
-            game.Click("Canvas/MenuPanel/Panel_Buttons/Btn_Close");
-            game.Click("Canvas/InventoryButtons/Slot_4");
+            game.Hold(30);
             game.Tap();
             Assert.Equal("31 0", game.Voxel(8, 14, 10));
 

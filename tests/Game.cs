@@ -73,6 +73,15 @@ public sealed class Game : IDisposable
         Do("touch 1 began 640 360\ntouch 1 ended 640 360\nrun 0.5");
     }
 
+    /// <summary>
+    /// Puts a block of the block menu on the first free hotbar slot (slot 4) and holds it.
+    /// </summary>
+    public void Hold(int id)
+    {
+        Do("click Canvas/MainPanel/Btn_Menu\nclick Canvas/MenuPanel/Scroll_Blocks/ScrollableList/Btn_Block_" + id);
+        Do("click Canvas/MenuPanel/Panel_Buttons/Btn_Close\nclick Canvas/InventoryButtons/Slot_4");
+    }
+
     public void Click(string path)
     {
         Do("click " + path);

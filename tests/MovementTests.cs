@@ -48,8 +48,7 @@ public class MovementTests
             game.Click("Canvas/InventoryButtons/Slot_2");
             game.LookDown();
             game.Tap();
-            game.Do("click Canvas/MainPanel/Btn_Menu\nclick Canvas/MenuPanel/Scroll_Blocks/ScrollableList/Btn_Block_72");
-            game.Do("click Canvas/MenuPanel/Panel_Buttons/Btn_Close\nclick Canvas/InventoryButtons/Slot_4");
+            game.Hold(72);
             game.Tap();
             Assert.Equal("72 1", game.Voxel(8, 14, 9));
 
