@@ -44,7 +44,11 @@ public static class Scene
         plugins.m_Flurry = Prefab("Flurry");
         plugins.m_Flurry.AddComponent<FlurryAnalyticsHelper>();
         plugins.m_AdsManager = Prefab("AdsManager");
-        plugins.m_AdsManager.AddComponent<AdsManager>();
+        // The game's ids of each service, in that service's form, as the inspector holds them.
+        AdsManager ads = plugins.m_AdsManager.AddComponent<AdsManager>();
+        ads.UnityAdsAndroidID = "1486550";
+        ads.AdcolonyAndroidAppID = "app5f1c9e2b7a4d4e31";
+        ads.AdcolonyAndroidVideoIDs = new[] { "vz3b8e1f0c6d2a4b7e", "vz9a4d7c2e5f1b3c8d" };
 
         BuildEngine();
         PlayerController player = BuildPlayer();
@@ -126,7 +130,7 @@ public static class Scene
         ladderBlock.SpawnableItem.AddComponent<BoxCollider>().isTrigger = true;
         ladderBlock.SpawnableItem.AddComponent<Ladder>();
 
-        Creature<Animal_AI>(engine, 100);
+        Creature<Animal_AI>(engine, 100).gameObject.AddComponent<ColliderEventsSender>();
         Creature<Bird_AI>(engine, 101).heightRange = new Vector2(40, 55);
         Fish_AI fish = Creature<Fish_AI>(engine, 102);
         fish.swimRotationCurve = new AnimationCurve(new Keyframe(0, -20), new Keyframe(1, 20), new Keyframe(2, -20));
@@ -234,8 +238,9 @@ public static class Scene
         New("Sword_156", player.m_BlockInventory.transform).SetActive(false);
         Transform blocks = New("Blocks", player.m_BlockInventory.transform).transform;
         Transform characters = New("Characters", player.m_BlockInventory.transform).transform;
+        // Creatures (100 to 102) are held as characters, every other block as a block.
         foreach (int id in All(PlainBlocks, PremiumBlocks))
-            New((id >= 100 ? "Char_" : "Block_") + id, id >= 100 ? characters : blocks).SetActive(false);
+            New((id >= 100 && id < 200 ? "Char_" : "Block_") + id, id >= 100 && id < 200 ? characters : blocks).SetActive(false);
 
         player.charMaterials = new Material[52];
         for (int i = 0; i < 52; i++)
@@ -338,8 +343,6 @@ public static class Scene
             ui.inventoryBlocks[i] = slot;
         }
         SetSlot(ui.inventoryBlocks[0], 156);
-        SetSlot(ui.inventoryBlocks[1], 1);
-        SetSlot(ui.inventoryBlocks[2], 4);
         // The sword, which the bonus level needs since it hides the hotbar.
         ui.defaultInventoryBtn = ui.inventoryBlocks[0].button;
 
@@ -580,6 +583,7 @@ public static class Scene
         animator.AddClip("Walk", 1);
         animator.AddClip("Idle", 1);
         New("Mesh", enemy.transform);
+        enemy.AddComponent<ColliderEventsSender>();
         Animal_Enemy_AI ai = enemy.AddComponent<Animal_Enemy_AI>();
         ai.attackDistance = 1.5f;
         ai.moveSpeed = 2;

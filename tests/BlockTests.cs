@@ -5,7 +5,7 @@ using Xunit;
 public class BlockTests
 {
     /// <summary>
-    /// Buys premium blocks and holds them from the first free hotbar slot (slot 4).
+    /// Buys premium blocks and holds them from the first free hotbar slot (slot 2).
     /// </summary>
     static void Buy(Game game, int id, int count)
     {
@@ -18,7 +18,7 @@ public class BlockTests
         game.Click("Canvas/MsgBox_BuyOrAdd/Btn_Add");
         game.Click("Canvas/MsgBox_BuyOrAdd/Btn_Close");
         game.Click("Canvas/MenuPanel/Panel_Buttons/Btn_Close");
-        game.Click("Canvas/InventoryButtons/Slot_4");
+        game.Click("Canvas/InventoryButtons/Slot_2");
     }
 
     [Fact]
@@ -26,7 +26,7 @@ public class BlockTests
     {
         using (Game game = new Game())
         {
-            game.Click("Canvas/InventoryButtons/Slot_2");
+            game.Hold(1);
             game.LookDown();
             game.Tap();
 
@@ -170,6 +170,26 @@ public class BlockTests
             Assert.NotEqual(10f, fish.x);
         }
     }
+
+    [Fact]
+    public void ASheepInAPitThatFillsWithWaterFloatsUp()
+    {
+        using (Game game = new Game())
+        {
+            for (int y = 10; y <= 13; y++)
+                BlockRuleTests.At(12, y, 10, Direction.up).SetVoxel(0, 0, true);
+            game.Do("run 0.2");
+            Voxel.PlaceBlock(BlockRuleTests.At(12, 10, 10, Direction.up), 100, 0);
+            game.Do("run 1");
+            Transform sheep = Object.FindObjectOfType<Animal_AI>().transform;
+            Assert.True(sheep.position.y < 11);
+
+            for (int y = 10; y <= 13; y++)
+                BlockRuleTests.At(12, y, 10, Direction.up).SetVoxel((ushort)(y < 13 ? 201 : 95), 0, true);
+            game.Do("run 3");
+            Assert.True(sheep.position.y > 12);
+        }
+    }
 }
 
 public class BlockRuleTests
@@ -213,7 +233,7 @@ public class BlockRuleTests
         {
             At(8, 14, 10, Direction.up).SetVoxel(31, 0, true);
             game.Do("run 0.2");
-            game.Click("Canvas/InventoryButtons/Slot_2");
+            game.Hold(1);
             game.LookDown();
             game.Tap();
             Assert.Equal("1 1", game.Voxel(8, 14, 10));
@@ -226,7 +246,7 @@ public class BlockRuleTests
 
             // Under water the view reaches the ground, and the water above it is replaced.
             At(8, 14, 10, Direction.up).SetVoxel(95, 0, true);
-            game.Click("Canvas/InventoryButtons/Slot_3");
+            game.Hold(4);
             Engine.GetVoxelGameObject(1).GetComponent<VoxelEvents>().OnButtonClick(ButtonTypes.add, At(8, 13, 10, Direction.up));
             Assert.Equal("4 1", game.Voxel(8, 14, 10));
         }

@@ -57,7 +57,7 @@ public class BonusTests
     {
         using (Game game = new Game())
         {
-            game.Click("Canvas/InventoryButtons/Slot_2");
+            game.Hold(1);
             game.LookDown();
             game.Tap();
             Play(game, 1);
@@ -120,7 +120,7 @@ public class BonusTests
     {
         using (Game game = new Game())
         {
-            game.Click("Canvas/InventoryButtons/Slot_2");
+            game.Hold(1);
             game.LookDown();
             game.Tap();
             Play(game, 1);

@@ -113,7 +113,7 @@ public class EffectTests
     {
         using (Game game = new Game())
         {
-            game.Click("Canvas/InventoryButtons/Slot_2");
+            game.Hold(1);
             game.LookDown();
             game.Do("touch 1 began 640 360\ntouch 1 ended 640 360\nrun 0.3");
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<Particle_Controller>());

@@ -18,13 +18,16 @@ public sealed class Game : IDisposable
     public readonly string Folder = Path.Combine(Path.GetTempPath(), "telsavel-tests", Guid.NewGuid().ToString("N"));
     readonly TextWriter m_Console = Console.Out;
     readonly StringWriter m_Log = new StringWriter();
+    readonly Action m_Inspector;
 
     /// <summary>
     /// A small world (spawn distance 1) of the given terrain type: 1 is flat grass with its top at
-    /// y 13, so the player stands with the camera at y 15. Coins are the player's saved coins.
+    /// y 13, so the player stands with the camera at y 15. Coins are the player's saved coins; the
+    /// inspector changes the built scene before it wakes, as the editor's inspector would.
     /// </summary>
-    public Game(int terrainType = 1, int coins = 0)
+    public Game(int terrainType = 1, int coins = 0, Action inspector = null)
     {
+        m_Inspector = inspector;
         Console.SetOut(m_Log);
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Folder);
         Engine.TerrainType = terrainType;
@@ -41,7 +44,12 @@ public sealed class Game : IDisposable
         Host.Reset();
         Global.loadType = loadType;
         UnityEngine.Random.InitState(7);
-        Host.Load(Scene.Build);
+        Host.Load(() =>
+        {
+            Scene.Build();
+            if (m_Inspector != null)
+                m_Inspector();
+        });
         Host.Run(seconds);
     }
 
@@ -74,12 +82,13 @@ public sealed class Game : IDisposable
     }
 
     /// <summary>
-    /// Puts a block of the block menu on the first free hotbar slot (slot 4) and holds it.
+    /// Puts a block of the block menu on the first free hotbar slot and holds it.
     /// </summary>
     public void Hold(int id)
     {
+        int slot = Array.FindIndex(Global.uiController.inventoryBlocks, s => s.blockIndex == 0) + 1;
         Do("click Canvas/MainPanel/Btn_Menu\nclick Canvas/MenuPanel/Scroll_Blocks/ScrollableList/Btn_Block_" + id);
-        Do("click Canvas/MenuPanel/Panel_Buttons/Btn_Close\nclick Canvas/InventoryButtons/Slot_4");
+        Do("click Canvas/MenuPanel/Panel_Buttons/Btn_Close\nclick Canvas/InventoryButtons/Slot_" + slot);
     }
 
     public void Click(string path)

@@ -1,7 +1,6 @@
 using System.Text.RegularExpressions;
 using TelsaVel;
 using UnityEngine;
-using UnityEngine.Advertisements;
 using UnityEngine.UI;
 using Xunit;
 
@@ -71,14 +70,14 @@ public class MenuTests
             Assert.InRange(down, 0.01f, 0.9f);
             Assert.True(bar.value > down);
 
-            game.Click(Blocks + "3");
+            game.Click(Blocks + "203");
             game.Click(Menu + "Panel_Buttons/Btn_Close");
-            game.Click(Slots + "4");
+            game.Click(Slots + "2");
 
             Assert.False(Active(game, "Canvas/MenuPanel"));
-            Assert.True(Active(game, Slots + "4/Block_3"));
-            Assert.Equal(game.Find(Slots + "4").transform.position, game.Find("Canvas/SelectIcon").transform.position);
-            Assert.True(Global.playerController.m_BlockInventory.transform.Find("Blocks/Block_3").gameObject.activeSelf);
+            Assert.True(Active(game, Slots + "2/Block_203"));
+            Assert.Equal(game.Find(Slots + "2").transform.position, game.Find("Canvas/SelectIcon").transform.position);
+            Assert.True(Global.playerController.m_BlockInventory.transform.Find("Blocks/Block_203").gameObject.activeSelf);
         }
     }
 
@@ -87,23 +86,23 @@ public class MenuTests
     {
         using (Game game = new Game())
         {
-            game.Click(Slots + "2");
+            game.Hold(4);
             game.Click(MenuButton);
             Assert.False(Active(game, Slots + "1/Delete"));
+            game.Click(Blocks + "3");
+            game.Click(Blocks + "3");
             game.Click(Blocks + "4");
-            game.Click(Blocks + "3");
-            game.Click(Blocks + "3");
             game.Click(Slots + "1");
             game.Click(Slots + "2");
-            Assert.Equal(new[] { 156, 0, 4, 3, 0 }, new[] { Slot(1), Slot(2), Slot(3), Slot(4), Slot(5) });
+            Assert.Equal(new[] { 156, 0, 3, 0 }, new[] { Slot(1), Slot(2), Slot(3), Slot(4) });
             Assert.False(Active(game, "Canvas/SelectIcon"));
 
-            foreach (int id in new[] { 5, 30, 31, 95, 203, 70 })
+            foreach (int id in new[] { 5, 30, 31, 95, 203, 70, 71 })
                 game.Click(Blocks + id);
 
             Assert.Equal(5, Slot(2));
-            Assert.Equal(203, Slot(8));
-            Assert.DoesNotContain(Global.uiController.inventoryBlocks, slot => slot.blockIndex == 70);
+            Assert.Equal(70, Slot(8));
+            Assert.DoesNotContain(Global.uiController.inventoryBlocks, slot => slot.blockIndex == 71);
         }
     }
 
@@ -129,8 +128,8 @@ public class MenuTests
             Assert.Equal("2", game.Text(BuyOrAdd + "Text_Count"));
             game.Click(BuyOrAdd + "Btn_Add");
 
-            Assert.Equal(62, Slot(4));
-            Assert.Equal("2", game.Text(Slots + "4/Count"));
+            Assert.Equal(62, Slot(2));
+            Assert.Equal("2", game.Text(Slots + "2/Count"));
             Assert.False(Clickable(game, BuyOrAdd + "Btn_Add"));
         }
     }
@@ -187,14 +186,14 @@ public class MenuTests
             Buy(game, 60, "1");
             game.Click(BuyOrAdd + "Btn_Close");
             game.Click(Menu + "Panel_Buttons/Btn_Close");
-            game.Click(Slots + "4");
+            game.Click(Slots + "2");
             game.LookDown();
             game.Tap();
             Assert.Equal("60 1", game.Voxel(8, 14, 10));
             game.Tap();
 
             Assert.Equal("0 0", game.Voxel(8, 15, 10));
-            Assert.Equal(0, Slot(4));
+            Assert.Equal(0, Slot(2));
             Assert.Equal("0", Stock(game, 60));
             Assert.False(Active(game, "Canvas/SelectIcon"));
         }
@@ -209,8 +208,8 @@ public class MenuTests
 
             game.Restart();
 
-            Assert.Equal(87, Slot(4));
-            Assert.Equal("2", game.Text(Slots + "4/Count"));
+            Assert.Equal(87, Slot(2));
+            Assert.Equal("2", game.Text(Slots + "2/Count"));
             Assert.Equal("2", Stock(game, 87));
             Assert.Equal("70", game.Text(Coins));
         }
@@ -261,7 +260,6 @@ public class MenuTests
             Assert.InRange(minutes, 5, 9);
             Assert.Equal(minutes + " Min", game.Text("Canvas/MainPanel/Btn_Gift/Text"));
 
-            Advertisement.Initialize("1234567", false);
             game.Click(Gift + "Btn_Double");
             Assert.False(Clickable(game, Gift + "Btn_Double"));
             game.Click(Gift + "Btn_Collect");

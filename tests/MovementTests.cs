@@ -45,7 +45,7 @@ public class MovementTests
     {
         using (Game game = new Game())
         {
-            game.Click("Canvas/InventoryButtons/Slot_2");
+            game.Hold(1);
             game.LookDown();
             game.Tap();
             game.Hold(72);

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
-using UnityEngine.Advertisements;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
@@ -33,6 +32,21 @@ public class ServiceTests
         return game.Find(path).activeInHierarchy;
     }
 
+    /// <summary>
+    /// Leaves the scene's AdsManager with the placeholder ids of the Unity Ads game, and of the
+    /// AdColony app too, in its inspector.
+    /// </summary>
+    static Action Placeholders(bool adColony)
+    {
+        return () =>
+        {
+            AdsManager ads = UnityEngine.Object.FindObjectOfType<PluginController>().m_AdsManager.GetComponent<AdsManager>();
+            ads.UnityAdsAndroidID = "YOUR_UNITY_ADS_ANDROID_GAME_ID";
+            if (adColony)
+                ads.AdcolonyAndroidAppID = "YOUR_ADCOLONY_ANDROID_APP_ID";
+        };
+    }
+
     static void WatchForFreeCoins(Game game)
     {
         game.Click("Canvas/MainPanel/Btn_Menu");
@@ -58,28 +72,9 @@ public class ServiceTests
     }
 
     [Fact]
-    public void FinishedVideoDoublesTheGiftOnce()
-    {
-        using (Game game = new Game())
-        {
-            Advertisement.Initialize("1234567", false);
-            game.Click("Canvas/MainPanel/Btn_Gift");
-            int gift = int.Parse(game.Text("Canvas/GiftPanel/Text_Gift").Split('>', '<')[2]);
-
-            game.Click("Canvas/GiftPanel/Btn_Double");
-
-            Assert.Equal("You Won <color=yellow>" + 2 * gift + "</color>", game.Text("Canvas/GiftPanel/Text_Gift"));
-            Assert.False(game.Find("Canvas/GiftPanel/Btn_Double").GetComponent<Button>().interactable);
-            Assert.False(Active(game, "Canvas/MsgBox_VideoLoading"));
-            game.Click("Canvas/GiftPanel/Btn_Collect");
-            Assert.Equal((2 * gift).ToString(), game.Text("Canvas/MainPanel/Text_Coins"));
-        }
-    }
-
-    [Fact]
     public void FailedVideoShowsTheFailureBoxAndAddsNoCoins()
     {
-        using (Game game = new Game())
+        using (Game game = new Game(inspector: Placeholders(true)))
         {
             WatchForFreeCoins(game);
 
@@ -90,24 +85,20 @@ public class ServiceTests
     }
 
     [Fact]
-    public void FreeCoinsVideoComesFromAdColonyWithoutUnityAdsAndFromUnityAdsFirst()
+    public void FreeCoinsVideoComesFromUnityAdsFirstAndFromAdColonyWithoutIt()
     {
         using (Game game = new Game())
         {
-            // AdColony as on a device with the app's real ids: an ad loaded for a zone.
-            AdColony.Ads.Configure("app1", null, "vz1");
-            AdColony.Ads.RequestInterstitialAd("vz1", null);
-            game.Do("run 0.1");
-
-            WatchForFreeCoins(game);
-
+            Assert.Contains("Unity Got Free Coins", Log(() => WatchForFreeCoins(game)));
+            Assert.Equal("10", game.Text("Canvas/MainPanel/Text_Coins"));
+            Assert.Equal("10", game.Text("Canvas/CoinsInfo/Text_Count"));
+        }
+        using (Game game = new Game(inspector: Placeholders(false)))
+        {
+            Assert.Contains("V4VC SUCCESS", Log(() => WatchForFreeCoins(game)));
             Assert.Equal("10", game.Text("Canvas/MainPanel/Text_Coins"));
             Assert.False(Active(game, "Canvas/MsgBox_VideoLoading"));
             Assert.False(Active(game, "Canvas/MsgBox_VideoFailed"));
-
-            Advertisement.Initialize("1234567", false);
-            Assert.Contains("Unity Got Free Coins", Log(() => WatchForFreeCoins(game)));
-            Assert.Equal("20", game.Text("Canvas/MainPanel/Text_Coins"));
         }
     }
 

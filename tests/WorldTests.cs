@@ -54,17 +54,18 @@ public class WorldTests
         {
             game.Do("key D down\nrun 1\nkey D up");
             Vector3 position = Global.playerController.transform.position;
-            game.Click("Canvas/InventoryButtons/Slot_2");
+            game.Hold(1);
             game.LookDown();
             game.Tap();
             game.Click("Canvas/MainPanel/Btn_Menu");
-            game.Click("Canvas/MenuPanel/Scroll_Blocks/ScrollableList/Btn_Block_95");
+            foreach (int id in new[] { 95, 4, 100 })
+                game.Click("Canvas/MenuPanel/Scroll_Blocks/ScrollableList/Btn_Block_" + id);
 
             game.Restart();
 
             Assert.Equal("1 1", game.Voxel(Mathf.Round(position.x), 14, 10));
             Assert.Equal(position.x, Global.playerController.transform.position.x, 1);
-            Assert.Equal(95, Global.uiController.inventoryBlocks[3].blockIndex);
+            Assert.Equal(new[] { 156, 1, 95, 4, 100, 0 }, System.Array.ConvertAll(Global.uiController.inventoryBlocks, slot => slot.blockIndex)[..6]);
         }
     }
 
