@@ -137,6 +137,30 @@ public class BlockTests
     }
 
     [Fact]
+    public void PlacedWaterSettlesWithCornerPiecesAndFillsAPitToItsFloor()
+    {
+        using (Game game = new Game())
+        {
+            game.Hold(95);
+            game.LookDown();
+            game.Tap();
+            game.Do("run 1");
+
+            Assert.Equal("202 1", game.Voxel(8, 14, 9));
+            Assert.Equal("204 0", game.Voxel(9, 14, 11));
+            Assert.Equal("204 0", game.Voxel(7, 14, 9));
+            Assert.Equal("0 0", game.Voxel(10, 14, 10));
+
+            for (int y = 11; y <= 13; y++)
+                BlockRuleTests.At(12, y, 10, Direction.up).SetVoxel(0, 0, true);
+            Voxel.PlaceBlock(BlockRuleTests.At(12, 13, 10, Direction.up), 95, 0);
+            game.Do("run 1");
+            Assert.Equal("201 0", game.Voxel(12, 11, 10));
+            Assert.Equal("2 0", game.Voxel(12, 10, 10));
+        }
+    }
+
+    [Fact]
     public void PlacedCreatureWalksAndComesBackWithTheWorld()
     {
         using (Game game = new Game())

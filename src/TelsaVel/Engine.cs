@@ -179,20 +179,27 @@ namespace TelsaVel
             return Vector3.zero;
         }
 
+        /// <summary>
+        /// The direction that a water piece's dir stands for: along its edge, with the water it
+        /// came from on its right, so a side piece's forward and back are where its corners go and
+        /// its left is the open side.
+        /// </summary>
         public static Direction MeshRotationToDirection(MeshRotation rotation)
         {
             if (rotation == MeshRotation.back)
-                return Direction.back;
-            if (rotation == MeshRotation.left)
                 return Direction.left;
+            if (rotation == MeshRotation.left)
+                return Direction.forward;
             if (rotation == MeshRotation.right)
-                return Direction.right;
-            return Direction.forward;
+                return Direction.back;
+            return Direction.right;
         }
 
         /// <summary>
         /// After a frame, runs one UpdateWater pass for the voxel on a throwaway instance of its
-        /// block, while it still holds water.
+        /// block, while it still holds water. The pass writes only next to its voxel: each voxel
+        /// there that it turns into water is queued for a pass of its own, so water spreads until
+        /// a pass changes nothing.
         /// </summary>
         public IEnumerator IEAddWaterVoxelToUpdate(VoxelInfo voxelInfo)
         {
@@ -201,8 +208,20 @@ namespace TelsaVel
             GameObject block = GetVoxelGameObject(voxelInfo.GetVoxel().data);
             if (block.GetComponent<VoxelWaterEvents>() != null)
             {
+                CustomVoxelData[] before = new CustomVoxelData[27];
+                for (int i = 0; i < 27; i++)
+                    before[i] = voxelInfo.chunk.GetVoxel(voxelInfo.index.x + i % 3 - 1, voxelInfo.index.y + i / 3 % 3 - 1, voxelInfo.index.z + i / 9 - 1);
+
                 GameObject flowObj = Instantiate(block);
                 flowObj.GetComponent<VoxelWaterEvents>().UpdateWater(voxelInfo.chunk, voxelInfo.index);
+
+                for (int i = 0; i < 27; i++)
+                {
+                    Index index = new Index(voxelInfo.index.x + i % 3 - 1, voxelInfo.index.y + i / 3 % 3 - 1, voxelInfo.index.z + i / 9 - 1);
+                    CustomVoxelData after = voxelInfo.chunk.GetVoxel(index);
+                    if ((after.data != before[i].data || after.dir != before[i].dir) && GetVoxelGameObject(after.data).GetComponent<VoxelWaterEvents>() != null)
+                        StartCoroutine(IEAddWaterVoxelToUpdate(voxelInfo.chunk.GetVoxelInfo(index)));
+                }
             }
         }
     }
