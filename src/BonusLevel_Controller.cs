@@ -199,8 +199,9 @@ public class BonusLevel_Controller : MonoBehaviour
 
         yield return new WaitForSeconds(0.3f);
         // The reward is the full per-wave total, independent of how many coins were actually
-        // picked up.
+        // picked up. It is shown and added to the coins.
         Global.uiController.ShowBonusLevelResult(true, rewardPerWave*maxWaves);
+        Global.uiController.AddCoins(rewardPerWave * maxWaves, true);
 
         //Flurry Analytics
         TORVONO.FlurryAnalyticsHelper.m_Instance.SendEvent("Won Survival");

@@ -53,7 +53,7 @@ public class BonusTests
     }
 
     [Fact]
-    public void SurvivingTheWavesShowsTheRewardAndLeavingReturnsToTheSavedWorld()
+    public void SurvivingTheWavesPaysTheRewardAndLeavingReturnsToTheSavedWorld()
     {
         using (Game game = new Game())
         {
@@ -72,13 +72,16 @@ public class BonusTests
             Assert.Equal("Achievement Completed!", game.Text("Canvas/MsgBox_BonusLevelResult/Text_Title"));
             Assert.Equal("- 1", game.Text("Canvas/MsgBox_BonusLevelResult/Text_Collected/Text_Count"));
             Assert.Equal("- 20", game.Text("Canvas/MsgBox_BonusLevelResult/Text_Bonus/Text_Count"));
+            Assert.Equal("21", game.Text("Canvas/MainPanel/Text_Coins"));
 
             game.Click("Canvas/MsgBox_BonusLevelResult/Btn_Leave");
             game.Do("run 8");
             Assert.Equal("1 1", game.Voxel(8, 14, 10));
-            Assert.Equal("1", game.Text("Canvas/MainPanel/Text_Coins"));
+            Assert.Equal("21", game.Text("Canvas/MainPanel/Text_Coins"));
             Assert.False(game.Find("Canvas/BonusLevelPanel").activeSelf);
             Assert.Equal("World", Path.GetFileName(Assert.Single(Directory.GetDirectories(game.Folder + "/Worlds"))));
+            game.Restart();
+            Assert.Equal("21", game.Text("Canvas/MainPanel/Text_Coins"));
         }
     }
 
