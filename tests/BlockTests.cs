@@ -124,6 +124,7 @@ public class BlockTests
             Assert.Equal("202 3", game.Voxel(9, 14, 10));
             Assert.Equal("202 2", game.Voxel(7, 14, 10));
             Assert.Equal("202 0", game.Voxel(8, 14, 11));
+            Assert.Equal("204 0", game.Voxel(9, 14, 11));
 
             // Water flows into the gap under it; removed water takes its side pieces along.
             Voxel.DestroyBlock(BlockRuleTests.At(8, 13, 10, Direction.up));
@@ -132,6 +133,7 @@ public class BlockTests
             Voxel.DestroyBlock(BlockRuleTests.At(8, 14, 10, Direction.up));
             game.Do("run 0.2");
             Assert.Equal("0 0", game.Voxel(9, 14, 10));
+            Assert.Equal("0 0", game.Voxel(9, 14, 11));
             Assert.Equal("95 0", game.Voxel(8, 13, 10));
         }
     }
@@ -147,7 +149,6 @@ public class BlockTests
             game.Do("run 1");
 
             Assert.Equal("202 1", game.Voxel(8, 14, 9));
-            Assert.Equal("204 0", game.Voxel(9, 14, 11));
             Assert.Equal("204 0", game.Voxel(7, 14, 9));
             Assert.Equal("0 0", game.Voxel(10, 14, 10));
 
