@@ -238,9 +238,13 @@ public static class Scene
         New("Sword_156", player.m_BlockInventory.transform).SetActive(false);
         Transform blocks = New("Blocks", player.m_BlockInventory.transform).transform;
         Transform characters = New("Characters", player.m_BlockInventory.transform).transform;
-        // Creatures (100 to 102) are held as characters, every other block as a block.
+        // Held as PlayerController looks them up: a block with VoxelCharacterEvents as a character.
+        GameObject[] prefabs = UnityEngine.Object.FindObjectOfType<Engine>().Blocks;
         foreach (int id in All(PlainBlocks, PremiumBlocks))
-            New((id >= 100 && id < 200 ? "Char_" : "Block_") + id, id >= 100 && id < 200 ? characters : blocks).SetActive(false);
+        {
+            bool creature = prefabs[id].GetComponent<VoxelCharacterEvents>() != null;
+            New((creature ? "Char_" : "Block_") + id, creature ? characters : blocks).SetActive(false);
+        }
 
         player.charMaterials = new Material[52];
         for (int i = 0; i < 52; i++)

@@ -208,19 +208,22 @@ namespace TelsaVel
             GameObject block = GetVoxelGameObject(voxelInfo.GetVoxel().data);
             if (block.GetComponent<VoxelWaterEvents>() != null)
             {
+                Index[] around = new Index[27];
                 CustomVoxelData[] before = new CustomVoxelData[27];
                 for (int i = 0; i < 27; i++)
-                    before[i] = voxelInfo.chunk.GetVoxel(voxelInfo.index.x + i % 3 - 1, voxelInfo.index.y + i / 3 % 3 - 1, voxelInfo.index.z + i / 9 - 1);
+                {
+                    around[i] = new Index(voxelInfo.index.x + i % 3 - 1, voxelInfo.index.y + i / 3 % 3 - 1, voxelInfo.index.z + i / 9 - 1);
+                    before[i] = voxelInfo.chunk.GetVoxel(around[i]);
+                }
 
                 GameObject flowObj = Instantiate(block);
                 flowObj.GetComponent<VoxelWaterEvents>().UpdateWater(voxelInfo.chunk, voxelInfo.index);
 
                 for (int i = 0; i < 27; i++)
                 {
-                    Index index = new Index(voxelInfo.index.x + i % 3 - 1, voxelInfo.index.y + i / 3 % 3 - 1, voxelInfo.index.z + i / 9 - 1);
-                    CustomVoxelData after = voxelInfo.chunk.GetVoxel(index);
+                    CustomVoxelData after = voxelInfo.chunk.GetVoxel(around[i]);
                     if ((after.data != before[i].data || after.dir != before[i].dir) && GetVoxelGameObject(after.data).GetComponent<VoxelWaterEvents>() != null)
-                        StartCoroutine(IEAddWaterVoxelToUpdate(voxelInfo.chunk.GetVoxelInfo(index)));
+                        StartCoroutine(IEAddWaterVoxelToUpdate(voxelInfo.chunk.GetVoxelInfo(around[i])));
                 }
             }
         }
