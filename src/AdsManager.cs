@@ -33,6 +33,13 @@ public class AdsManager : MonoBehaviour
         instance = this;
         DontDestroyOnLoad(this);
 
+#if UNITY_IOS
+        // An iOS build uses the iOS ids wherever the Android ones are read below.
+        UnityAdsAndroidID = UnityAdsiOSID;
+        AdcolonyAndroidAppID = AdcolonyiOSAppID;
+        AdcolonyAndroidVideoIDs = AdcolonyiOSVideoIDs;
+#endif
+
         Advertisement.Initialize(UnityAdsAndroidID, false);
         ConfigureADCPlugin();
     }

@@ -85,8 +85,9 @@ public class Bird_AI : Character_AI {
                 m_CharacterController.Move(vec);
             }
 
-            // No movement after Move means the bird is blocked, so it picks a new heading at once.
-            if (lastMovePos == transform.position)
+            // No movement after a nonzero Move means the bird is blocked, so it picks a new heading
+            // at once.
+            if (lastMovePos == transform.position && vec != Vector3.zero)
             {
                 ChangeDirection();
             }

@@ -140,7 +140,7 @@ public class BonusLevel_Controller : MonoBehaviour
             enemyIndx = Random.Range(0, pf_Enemies.Count);
 
             // Spawn
-            Vector3 spawnPos = Random.insideUnitSphere * Random.Range(spawnRange.x, spawnRange.y);
+            Vector3 spawnPos = Quaternion.Euler(0, Random.Range(0f, 360f), 0) * Vector3.forward * Random.Range(spawnRange.x, spawnRange.y);
             spawnPos.y = 50;
             Instantiate(pf_Enemies[enemyIndx], spawnPos, Quaternion.identity);
             spawnCount -= 1;
@@ -172,7 +172,9 @@ public class BonusLevel_Controller : MonoBehaviour
             if (spawnTimeScale > 0.5f)
                 spawnTimeScale -= 0.1f;
 
-            // Start next wave
+            // Start next wave. The finished wave's spawn loop may still be waiting; it is stopped
+            // so that it does not spawn the next wave's enemies before the countdown.
+            StopAllCoroutines();
             spawnCount = enemyStartCount + (waveNum * Random.Range(2, 5));
             StartCoroutine(IEStartWave(10));
         }

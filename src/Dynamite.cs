@@ -3,7 +3,7 @@
  * effect and, when voxelInfo has a chunk, visits the 3x3x3 cube of blocks centred on it. It
  * destroys every block except air and bedrock and sets off other dynamite in range through
  * VoxelDynamiteEvents. When an offset leaves the chunk, it switches to a chunk from NeighborChunks
- * and rebases the index. After each cell the starting chunk and index are restored.
+ * and rebases the index. After each cell the column's chunk and the original z are restored.
  */
 using UnityEngine;
 using TelsaVel;
@@ -72,6 +72,9 @@ public class Dynamite : MonoBehaviour
                             index.y -= chunk.SideLength;
                         }
                     }
+                    // The chunk after the x and y switches, which every cell of this column starts
+                    // from.
+                    TelsaVel.Chunk columnChunk = chunk;
 
                     for (int k = -1; k <= 1; k++)
                     {
@@ -110,10 +113,10 @@ public class Dynamite : MonoBehaviour
                             }
                         }
 
-                        // Restores the original chunk and index so the next cell is not measured
-                        // from a neighbour chosen for this one.
-                        index = new TelsaVel.Index(voxelInfo.index.x, voxelInfo.index.y, voxelInfo.index.z);
-                        chunk = voxelInfo.chunk;
+                        // Restores the column's chunk and the original z so the next cell is not
+                        // measured from a z neighbour chosen for this one.
+                        index.z = voxelInfo.index.z;
+                        chunk = columnChunk;
                     }
                 }
             }

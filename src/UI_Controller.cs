@@ -492,7 +492,8 @@ public class UI_Controller : MonoBehaviour
 
         price = int.Parse(currentPemiumBlockInfo.transform.FindChild("Text_Price").GetComponent<Text>().text);
 
-        count = int.Parse(inpField.text);
+        // An empty or unreadable field counts as 0.
+        int.TryParse(inpField.text, out count);
 
         // Values below 1 typed into the field are raised to 1 before the price is recalculated.
         if (count < 1)

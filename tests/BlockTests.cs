@@ -149,7 +149,8 @@ public class BlockTests
             game.Do("run 1");
 
             Assert.Equal("202 1", game.Voxel(8, 14, 9));
-            Assert.Equal("204 0", game.Voxel(7, 14, 9));
+            Assert.Equal("204 1", game.Voxel(7, 14, 9));
+            Assert.Equal("204 2", game.Voxel(7, 14, 11));
             Assert.Equal("0 0", game.Voxel(10, 14, 10));
 
             for (int y = 11; y <= 13; y++)
@@ -191,6 +192,8 @@ public class BlockTests
             game.Do("run 3");
 
             Assert.True(Object.FindObjectOfType<Bird_AI>().transform.position.y > 15);
+            // Placed while the player faces +z, so it keeps the heading for that side.
+            Assert.InRange(Object.FindObjectOfType<Bird_AI>().transform.eulerAngles.y, 150, 220);
             Vector3 fish = Object.FindObjectOfType<Fish_AI>().transform.position;
             Assert.NotEqual(10f, fish.x);
         }
@@ -282,15 +285,23 @@ public class BlockRuleTests
     {
         using (Game game = new Game())
         {
+            game.Hold(1);
             game.LookDown();
-            Engine.highLimit = 12;
+            // The ground is at 13, so the block would go to 14.
+            Engine.highLimit = 13;
             game.Tap();
             Assert.Equal("0 0", game.Voxel(8, 14, 10));
+
+            // Nor into the player's own cell, when looking straight down.
+            game.Do("touch 1 began 640 360\ntouch 1 moved 640 0\ntouch 1 ended 640 0");
+            Engine.highLimit = 20;
+            game.Tap();
+            Assert.Equal("0 0", game.Voxel(8, 14, 8));
 
             Engine.lowLimit = 14;
             game.Click("Canvas/InventoryButtons/Slot_1");
             game.Do("touch 2 began 640 360\nrun 0.5\ntouch 2 ended 640 360");
-            Assert.Equal("1 0", game.Voxel(8, 13, 10));
+            Assert.Equal("1 0", game.Voxel(8, 13, 8));
         }
     }
 

@@ -94,8 +94,12 @@ public class BonusTests
             Kill(game);
             Assert.Equal("Waves 1/2", game.Text("Canvas/BonusLevelPanel/Text_Waves"));
             Assert.True(Until(game, () => game.Text("Canvas/BonusLevelPanel/Text_WaveInfo") == "10", 3));
+            Global.bonusLevelController.spawnRange = new Vector2(14, 14);
             Assert.True(Until(game, () => game.Text("Canvas/BonusLevelPanel/Text_WaveInfo") == "Wave 2", 12));
+            Assert.Null(Object.FindObjectOfType<Animal_Enemy_AI>());
             Assert.True(Until(game, () => Object.FindObjectOfType<Animal_Enemy_AI>() != null, 3));
+            Vector3 enemy = Object.FindObjectOfType<Animal_Enemy_AI>().transform.position;
+            Assert.InRange(new Vector2(enemy.x, enemy.z).magnitude, 13, 15);
             Assert.False(game.Find("Canvas/MsgBox_BonusLevelResult").activeSelf);
         }
     }

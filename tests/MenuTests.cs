@@ -146,6 +146,9 @@ public class MenuTests
 
             game.Do("set " + Field + " 0");
             Assert.Equal("1", count.text);
+            game.Do("set " + Field + " 3\nset " + Field);
+            Assert.Equal("1", count.text);
+            Assert.Equal("15", price.text);
             game.Do("set " + Field + " -4\nclick " + BuyBox + "Btn_Minus");
             Assert.Equal("1", count.text);
             Assert.Equal("15", price.text);

@@ -476,10 +476,11 @@ namespace TelsaVel
                                           else if (data == 0 || Engine.GetVoxelType(data).VPlant) // if nothing exist in j direction
                                           {
                                                 // Open space or a plant there receives a corner
-                                                // piece, rotated by GetCornerMeshRotationForSide
-                                                // from the piece's facing and the relative
-                                                // direction.
-                                                ushort corSidVoxel = (ushort)GetCornerMeshRotationForSide(Engine.MeshRotationToDirection((MeshRotation)thisVoxel.dir), (Direction)j);
+                                                // piece, with the dir that GetWaterInfo gives its
+                                                // offset from the water this piece comes from, on
+                                                // the piece's relative right.
+                                                Index source = GetIndexForSide(chunk, voxelIndex, Engine.MeshRotationToDirection((MeshRotation)thisVoxel.dir), Direction.right);
+                                                ushort corSidVoxel = GetWaterInfo(outIndex.x - source.x, outIndex.z - source.z).dir;
                                                 chunk.SetVoxel(outIndex, (ushort)cornerID, corSidVoxel, true); // set as corner
                                           }
                                     }
