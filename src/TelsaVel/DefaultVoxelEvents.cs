@@ -15,14 +15,12 @@ namespace TelsaVel
         public SpawnType m_SpawnType = SpawnType.GroundAndWater;
         public override void OnButtonClick(ButtonTypes buttonType, VoxelInfo voxelInfo)
         {
-            // Position of the voxel that was hit; the delete path checks it against the lower limit.
-            Vector3 worldAddPosition = voxelInfo.chunk.VoxelIndexToPosition(voxelInfo.index);
+            // The add path checks the cell the block goes into against the upper limit and the near
+            // limit; the delete path checks the voxel that was hit against the lower limit.
+            Vector3 worldAddPosition = voxelInfo.chunk.VoxelIndexToPosition(buttonType == ButtonTypes.add ? voxelInfo.adjacentIndex : voxelInfo.index);
             // Add button
             if (buttonType == ButtonTypes.add)
             {
-                // The add path checks the cell the block goes into against the upper limit and the
-                // near limit.
-                worldAddPosition = voxelInfo.chunk.VoxelIndexToPosition(voxelInfo.adjacentIndex);
                 voxelInfo.bPlaySound = true;
                 if (worldAddPosition.y <= Engine.highLimit)
                 {
