@@ -101,8 +101,8 @@ public class SBSThread
     public bool CheckAllAdjacent(int x, int y, int z)
     {
         for (int i = 0; i < 6; i++) {
-            int index1 = m_Chunk.GetAdjacentIndex(x, y, z, (Direction)i);
-            if (Engine.GetSBSVoxelType(m_Chunk.GetVoxel(index1).data).VTransparency != Transparency.solid) {
+            int adjacentIndex = m_Chunk.GetAdjacentIndex(x, y, z, (Direction)i);
+            if (Engine.GetSBSVoxelType(m_Chunk.GetVoxel(adjacentIndex).data).VTransparency != Transparency.solid) {
                 return false;
             }
         }
@@ -117,17 +117,15 @@ public class SBSThread
         if(Faces == null)
             Debug.Log("Error No Faces");
         
-        Voxel voxel1 = Engine.GetSBSVoxelType(voxel);
+        Voxel voxelType = Engine.GetSBSVoxelType(voxel);
 
         if (mesh != null && mesh.VertexPos != null && mesh.UV != null && mesh.Triangles != null) {
             List<Vector3> vertexPos = new List<Vector3>();
             // Whenever a chunk is set, the voxel's own dir replaces the type's default VRotation.
-            var vrotation = voxel1.VRotation;
+            var vrotation = voxelType.VRotation;
             if (m_Chunk != null)
             {
-                var voxelType = m_Chunk.GetVoxel(x, y, z);
-
-                vrotation = (MeshRotation)voxelType.dir;
+                vrotation = (MeshRotation)m_Chunk.GetVoxel(x, y, z).dir;
             }
             // Rotations turn the model about the Y axis. Back maps (1, 0, 0.5) to (-1, 0, -0.5),
             // right and left are opposite quarter turns, and any other value keeps the model as
@@ -170,21 +168,21 @@ public class SBSThread
                 UVs.Add(mUV);
             }
             foreach (int mTriangle in mesh.Triangles) {
-                    if(Faces[voxel1.VSubmeshIndex] != null)
-                        Faces[voxel1.VSubmeshIndex].Add(FaceCount + mTriangle);
+                    if(Faces[voxelType.VSubmeshIndex] != null)
+                        Faces[voxelType.VSubmeshIndex].Add(FaceCount + mTriangle);
             }
-            FaceCount += (int)mesh.VertexPos.Length;
+            FaceCount += mesh.VertexPos.Length;
 
             // Mesh-type colliders reuse the rotated vertices but keep their own SolidFaceCount
             // offset.
             if (Engine.GenerateColliders && Engine.GetSBSVoxelType(voxel).VColliderType == ColliderType.mesh) {
-                foreach (Vector3 v2 in vertexPos) {
-                    SolidColliderVertices.Add(v2 + new Vector3(x, y, z));
+                foreach (Vector3 v in vertexPos) {
+                    SolidColliderVertices.Add(v + new Vector3(x, y, z));
                 }
-                foreach (int num5 in mesh.Triangles) {
-                    SolidColliderFaces.Add(SolidFaceCount + num5);
+                foreach (int mTriangle in mesh.Triangles) {
+                    SolidColliderFaces.Add(SolidFaceCount + mTriangle);
                 }
-                SolidFaceCount += (int)mesh.VertexPos.Length;
+                SolidFaceCount += mesh.VertexPos.Length;
             }
             vertexPos = null;
         }
@@ -220,11 +218,11 @@ public class SBSThread
         }
         else
         {
-            foreach (Vector3 newVert2 in m_CubeVertices) {
-                NoCollideVertices.Add(newVert2 + new Vector3(x, y, z));
+            foreach (Vector3 newVert in m_CubeVertices) {
+                NoCollideVertices.Add(newVert + new Vector3(x, y, z));
             }
-            foreach (int newTri2 in m_CubeTriangles) {
-                NoCollideFaces.Add(NoCollideFaceCount + newTri2);
+            foreach (int newTri in m_CubeTriangles) {
+                NoCollideFaces.Add(NoCollideFaceCount + newTri);
             }
             NoCollideFaceCount += m_CubeVertexCount;
         }
