@@ -20,17 +20,16 @@ namespace TelsaVel
             public float height = 0;
             public void Update()
             {
-                  GameObject Chunk = Engine.PositionToChunk(transform.position);
-                  if (Chunk == null)
+                  GameObject chunkObject = Engine.PositionToChunk(transform.position);
+                  if (chunkObject == null)
                   {
                         return;
                   }
                   pos = transform.position;
                   pos.y += height;
-                  Chunk chunkController = Chunk.GetComponent<Chunk>();
+                  Chunk chunkController = chunkObject.GetComponent<Chunk>();
                   Index voxelIndex = chunkController.PositionToVoxelIndex(pos);
                   VoxelInfo voxelInfo = new VoxelInfo(voxelIndex, chunkController);
-                  voxelObject = null;
                   voxelObject = Engine.GetVoxelGameObject(voxelInfo.GetVoxel().data);
                   VoxelEvents events = voxelObject.GetComponent<VoxelEvents>();
                   // check if in voxel

@@ -162,9 +162,9 @@ namespace TelsaVel
                 Index adjacentUpIndex = new Index(voxelInfo.index.x, voxelInfo.index.y + 1, voxelInfo.index.z);
 
                 // Id 0 is an empty cell; it is skipped before the type lookup.
-                if (voxelInfo.chunk.GetVoxel(adjacentUpIndex).data != (ushort)0 && Engine.GetVoxelType(voxelInfo.chunk.GetVoxel(adjacentUpIndex).data).VPlant)
+                if (voxelInfo.chunk.GetVoxel(adjacentUpIndex).data != 0 && Engine.GetVoxelType(voxelInfo.chunk.GetVoxel(adjacentUpIndex).data).VPlant)
                 {
-                    voxelInfo.chunk.SetVoxel(adjacentUpIndex, (ushort)0, (ushort)0, true);
+                    voxelInfo.chunk.SetVoxel(adjacentUpIndex, 0, 0, true);
                 }
 
                 GameObject spawnedObject = voxelInfo.chunk.GetSpawnedObject(voxelInfo.index);
@@ -220,9 +220,9 @@ namespace TelsaVel
             Index adjacentUpIndex = new Index(voxelInfo.index.x, voxelInfo.index.y + 1, voxelInfo.index.z);
 
             // Plants rest on the block below and are removed with it.
-            if (voxelInfo.chunk.GetVoxel(adjacentUpIndex).data != (ushort)0 && Engine.GetVoxelType(voxelInfo.chunk.GetVoxel(adjacentUpIndex).data).VPlant)
+            if (voxelInfo.chunk.GetVoxel(adjacentUpIndex).data != 0 && Engine.GetVoxelType(voxelInfo.chunk.GetVoxel(adjacentUpIndex).data).VPlant)
             {
-                voxelInfo.chunk.SetVoxel(adjacentUpIndex, (ushort)0, (ushort)0, true);
+                voxelInfo.chunk.SetVoxel(adjacentUpIndex, 0, 0, true);
             }
             // Destroy added object 
             GameObject spawnedObj = voxelInfo.chunk.GetSpawnedObject(voxelInfo.index);

@@ -268,17 +268,17 @@ namespace TelsaVel
                   }
                   else
                   {
-                        Animal_AI aiController = stayingObject.GetComponent<Animal_AI>();
-                        if (aiController != null)
+                        Animal_AI animalController = stayingObject.GetComponent<Animal_AI>();
+                        if (animalController != null)
                         {
-                              aiController.EnterWater();
+                              animalController.EnterWater();
                         }
                         else
                         {
-                              Animal_Enemy_AI aiController2 = stayingObject.GetComponent<Animal_Enemy_AI>();
-                              if (aiController2 != null)
+                              Animal_Enemy_AI enemyController = stayingObject.GetComponent<Animal_Enemy_AI>();
+                              if (enemyController != null)
                               {
-                                    aiController2.EnterWater();
+                                    enemyController.EnterWater();
                               }
                         }
                   }
@@ -347,13 +347,13 @@ namespace TelsaVel
                   return data;
             }
             // delay updating for a few seconds
-            public IEnumerator IEUpdateWater(Chunk Chunk, Index voxelIndex, float delay)
+            public IEnumerator IEUpdateWater(Chunk chunk, Index voxelIndex, float delay)
             {
                   // Waits for delay seconds, then runs one UpdateWater pass. UpdateWater destroys
                   // this GameObject at the end, so start this on an instance meant to be used
                   // once.
                   yield return new WaitForSeconds(delay);
-                  UpdateWater(Chunk, voxelIndex);
+                  UpdateWater(chunk, voxelIndex);
             }
 
             /// <summary>
@@ -429,14 +429,12 @@ namespace TelsaVel
                                     // at x+1 gets sideID with dir 3.
                                     if (data == 0 || Engine.GetVoxelType(data).VPlant || data == cornerID) // if empty set side water
                                     {
-                                          CustomVoxelData corSidVoxel = new CustomVoxelData(0, 0);
-                                          corSidVoxel = GetWaterInfo(i, j);
+                                          CustomVoxelData corSidVoxel = GetWaterInfo(i, j);
                                           chunk.SetVoxel(outIndex, corSidVoxel.data, corSidVoxel.dir, true);
                                     }
                                     else if (data == sideID)
                                     {
-                                          CustomVoxelData corSidVoxel = new CustomVoxelData(0, 0);
-                                          corSidVoxel = GetWaterInfo(i, j);
+                                          CustomVoxelData corSidVoxel = GetWaterInfo(i, j);
                                           // If a side piece's dir differs from the one this offset
                                           // would give, it is turned into id 95; if the dir
                                           // matches, it is left unchanged.
@@ -490,7 +488,7 @@ namespace TelsaVel
                                           // turns this voxel into id 95 and stops the loop.
                                           if (data != 0 && !Engine.GetVoxelType(data).VPlant) // if there is voxel in side direction
                                           {
-                                                chunk.SetVoxel(voxelIndex, (ushort)95, 0, true); // set to empty water
+                                                chunk.SetVoxel(voxelIndex, 95, 0, true); // set to empty water
                                                 break;
                                           }
                                     }
