@@ -5,6 +5,7 @@
  * above the player along the camera's view and damages an enemy it hits.
  */
 using UnityEngine;
+using TelsaVel;
 
 public class PlayerAnimationController : MonoBehaviour
 {
@@ -23,7 +24,7 @@ public class PlayerAnimationController : MonoBehaviour
 
     public void AddBlock()
     {
-        Global.playerController.cameraEventsSender.OnClickButton(1);
+        Global.playerController.cameraEventsSender.OnClickButton((int)ButtonTypes.add);
         Global.playerController.CurrentBlockEvent = Global.playerController.CurrentBlockEvent;
     }
 
@@ -53,7 +54,7 @@ public class PlayerAnimationController : MonoBehaviour
         }
         else
         {
-            Global.playerController.cameraEventsSender.OnClickButton(2);
+            Global.playerController.cameraEventsSender.OnClickButton((int)ButtonTypes.delete);
             Global.playerController.CurrentBlockEvent = Global.playerController.CurrentBlockEvent;
         }
     }

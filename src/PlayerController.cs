@@ -400,13 +400,13 @@ public class PlayerController : MonoBehaviour
         //Mouse/Touch control
 
         //Only when flying
-        bool bMove = bCanFly && bLoaded;
+        bool bFly = bCanFly && bLoaded;
 
         //When player controlling
 		Vector2 m_Input = Vector2.zero;
 
         //Random Idle Animation when time passed.
-        if (!bMove && !bSwim && cameraMode == CameraMode.ThirdPerson)
+        if (!bFly && !bSwim && cameraMode == CameraMode.ThirdPerson)
         {
             if (Time.time - startIdleTime > randomIdleTime)
             {
@@ -515,7 +515,7 @@ public class PlayerController : MonoBehaviour
             // ladder.
             desiredMove = transform.TransformDirection(new Vector3(m_Input.x, m_Input.y / 2, m_Input.y));
         }
-        else if (bMove)
+        else if (bFly)
         {
             if (cameraMode == CameraMode.FirstPerson)
             {
@@ -540,21 +540,21 @@ public class PlayerController : MonoBehaviour
 
         // Speed follows the dominant axis: forward (0.7, 0.7) uses sidestepSpeed × 0.7, since y is
         // not strictly larger than x.
-        Vector2 newIndex = new Vector2(Mathf.Abs(m_Input.x), Mathf.Abs(m_Input.y));
-        if (newIndex.y > newIndex.x)
+        Vector2 absInput = new Vector2(Mathf.Abs(m_Input.x), Mathf.Abs(m_Input.y));
+        if (absInput.y > absInput.x)
         {
             if (m_Input.y > 0)
             {
-                desiredMove *= forwardSpeed * newIndex.y;
+                desiredMove *= forwardSpeed * absInput.y;
             }
             else
             {
-                desiredMove *= backwardSpeed * newIndex.y;
+                desiredMove *= backwardSpeed * absInput.y;
             }
         }
         else
         {
-            desiredMove *= sidestepSpeed * newIndex.x;
+            desiredMove *= sidestepSpeed * absInput.x;
         }
 
         // After the 0.38 second splash window, holding jump in water rises at a third of
@@ -571,7 +571,7 @@ public class PlayerController : MonoBehaviour
             }
         }
 
-        if (bMove)
+        if (bFly)
         {
             if (canJump)
             {
@@ -587,7 +587,7 @@ public class PlayerController : MonoBehaviour
         if (characterController.isGrounded)
         {
             bool bJump = false;
-            if (!bMove && !bSwim)
+            if (!bFly && !bSwim)
             {
                 if (cameraMode == CameraMode.ThirdPerson)
                 {
@@ -645,7 +645,7 @@ public class PlayerController : MonoBehaviour
         }
         else
         {
-            if (ladderCount == 0 && !bMove && !bSwim) //If not on ladder
+            if (ladderCount == 0 && !bFly && !bSwim) //If not on ladder
             {
                 if (cameraMode == CameraMode.ThirdPerson)
                 {
@@ -663,7 +663,7 @@ public class PlayerController : MonoBehaviour
         //Add speed
         desiredMove += velocity;
 
-        if (!bMove)
+        if (!bFly)
         {
             if (bSwim)
             {
@@ -894,7 +894,7 @@ public class PlayerController : MonoBehaviour
             Global.characterData.LoadData();
         }
 
-        // Gates flying movement in Update; bMove stays false until this point.
+        // Gates flying movement in Update; bFly stays false until this point.
         bLoaded = true;
     }
 
