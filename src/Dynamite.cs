@@ -37,9 +37,7 @@ public class Dynamite : MonoBehaviour
             {
                 if (index.x + i < 0)
                 {
-                    // NeighborChunks slots as used here: 3 for -x, 2 for +x, 1 for -y, 0 for +y, 5
-                    // for -z, 4 for +z.
-                    chunk = chunk.NeighborChunks[3];
+                    chunk = chunk.NeighborChunks[(int)Direction.left];
                     if (chunk != null)
                     {
                         index.x += chunk.SideLength;
@@ -47,7 +45,7 @@ public class Dynamite : MonoBehaviour
                 }
                 else if (index.x + i >= chunk.SideLength)
                 {
-                    chunk = chunk.NeighborChunks[2];
+                    chunk = chunk.NeighborChunks[(int)Direction.right];
                     if (chunk != null)
                     {
                         index.x -= chunk.SideLength;
@@ -58,7 +56,7 @@ public class Dynamite : MonoBehaviour
                 {
                     if (index.y + j < 0)
                     {
-                        chunk = chunk.NeighborChunks[1];
+                        chunk = chunk.NeighborChunks[(int)Direction.down];
                         if (chunk != null)
                         {
                             index.y += chunk.SideLength;
@@ -66,7 +64,7 @@ public class Dynamite : MonoBehaviour
                     }
                     else if (index.y + j >= chunk.SideLength)
                     {
-                        chunk = chunk.NeighborChunks[0];
+                        chunk = chunk.NeighborChunks[(int)Direction.up];
                         if (chunk != null)
                         {
                             index.y -= chunk.SideLength;
@@ -80,7 +78,7 @@ public class Dynamite : MonoBehaviour
                     {
                         if (index.z + k < 0)
                         {
-                            chunk = chunk.NeighborChunks[5];
+                            chunk = chunk.NeighborChunks[(int)Direction.back];
                             if (chunk != null)
                             {
                                 index.z += chunk.SideLength;
@@ -88,7 +86,7 @@ public class Dynamite : MonoBehaviour
                         }
                         else if (index.z + k >= chunk.SideLength)
                         {
-                            chunk = chunk.NeighborChunks[4];
+                            chunk = chunk.NeighborChunks[(int)Direction.forward];
                             if (chunk != null)
                             {
                                 index.z -= chunk.SideLength;
