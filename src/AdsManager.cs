@@ -58,9 +58,9 @@ public class AdsManager : MonoBehaviour
         Ads.RequestInterstitialAd(AdcolonyAndroidVideoIDs[0], ad_options);
         Ads.RequestInterstitialAd(AdcolonyAndroidVideoIDs[1], ad_options);
 
-        Ads.OnRewardGranted += new System.Action<string, bool, string, int>(AdColony_Ads_OnRewardGranted);
-        Ads.OnRequestInterstitial += new System.Action<InterstitialAd>(AdColony_Ads_OnRequestInterstitial);
-        Ads.OnRequestInterstitialFailed += new System.Action(AdColony_Ads_OnRequestInterstitialFailed);
+        Ads.OnRewardGranted += AdColony_Ads_OnRewardGranted;
+        Ads.OnRequestInterstitial += AdColony_Ads_OnRequestInterstitial;
+        Ads.OnRequestInterstitialFailed += AdColony_Ads_OnRequestInterstitialFailed;
     }
 
     private void AdColony_Ads_OnRequestInterstitialFailed() { }
@@ -68,11 +68,9 @@ public class AdsManager : MonoBehaviour
     private void AdColony_Ads_OnRequestInterstitial(AdColony.InterstitialAd obj)
     {
         Debug.Log("AdColony_Ads_OnRequestInterstitial --- " + obj.ZoneId);
-        string[] ids = new string[] { "", "" };
-        ids = AdcolonyAndroidVideoIDs;
         // The zone id matching index 0 is the double-coins ad; any other zone fills the free-coins
         // slot.
-        if (obj.ZoneId == ids[0])
+        if (obj.ZoneId == AdcolonyAndroidVideoIDs[0])
         {
             m_DoubleCoins = obj;
         }

@@ -66,9 +66,7 @@ public class Fish_AI : Character_AI {
         // Yaw is the base direction plus the curve offset, giving a side-to-side swim.
         transform.eulerAngles = new Vector3(transform.eulerAngles.x, currentRotY + swimRotationCurve.Evaluate(animTime), transform.eulerAngles.z);
 
-        Vector3 vec = Vector3.zero;
-
-        vec = -transform.forward * moveSpeed;
+        Vector3 vec = -transform.forward * moveSpeed;
         vec.y = 0;
 
         // Until first grounded, a full gravity step is added so a spawned fish drops to the bottom

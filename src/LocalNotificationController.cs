@@ -13,15 +13,12 @@ public class LocalNotificationController : MonoBehaviour
     public static void SendRepeatingNotification(ELocalNotification Zone, double delay, int timeOut, string title, string message, Dictionary<string, string> userData)
     {
         // The fractional part is dropped, so 90.9 becomes 90.
-        int _delay = (int)delay;
-
-        Manager.Instance.ScheduleNotificationRepeating(_delay, timeOut, title, message, (int)Zone, userData, null, -1);
+        Manager.Instance.ScheduleNotificationRepeating((int)delay, timeOut, title, message, (int)Zone, userData, null, -1);
     }
 
     public static void SendNotification(ELocalNotification Zone, double delay, string title, string message, Dictionary<string, string> userData)
     {
-        int _delay = (int)delay;
-        Manager.Instance.ScheduleNotification(_delay, title, message, (int)Zone, userData, null, (int)-1);
+        Manager.Instance.ScheduleNotification((int)delay, title, message, (int)Zone, userData, null, -1);
     }
 
     public static void CancelAll()
